@@ -1,0 +1,16 @@
+using System.Web.UI.WebControls;
+
+namespace NetTG
+{
+    public partial class About : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, System.EventArgs e)
+        {
+            if (!IsPostBack && Global.g_connected)
+            {
+                if (!WinTG.IsAdmin())
+                    Response.Redirect("~/login.aspx?id=about.aspx", true);
+            }
+        }
+    }
+}
