@@ -46,7 +46,7 @@ namespace NetTG
         public static void WriteLog(List<string> myList) //выводит строки во внешний файл лога
         {
             string path = "~/App_Data/App_Log.txt";
-            path = HttpContext.Current.Server.MapPath(path);
+            path = Path.Combine(HttpRuntime.AppDomainAppPath, path.Substring(2));
             StreamWriter sw = new StreamWriter(path, true);
             try
             {
@@ -70,26 +70,26 @@ namespace NetTG
             WriteLog(new List<string> {"Application_Start",
                                    "BackgroundWorker.IsAlive= " + Global.g_worker.ToString()}); 
         }
-        public static void WriteEndLog()
+        public static void WriteEndLog(HttpApplicationState application)
         {
             List<string> list = new List<string>();
             list.Add("Application_End");
             list.Add("Data in queue:");
             string s;
-            if (HttpContext.Current.Application["g_datac"] == null)
+            if (application["g_datac"] == null)
                 s = "unknown";
             else
-                s = ( (ConcurrentDictionary<int, string[]>)HttpContext.Current.Application["g_datac"]).Count.ToString();
+                s = ( (ConcurrentDictionary<int, string[]>)application["g_datac"]).Count.ToString();
             list.Add("Common test data= " + s);
-            if (HttpContext.Current.Application["g_dataf"] == null)
+            if (application["g_dataf"] == null)
                 s = "unknown";
             else
-                s = ((ConcurrentDictionary<int, string[,]>)HttpContext.Current.Application["g_dataf"]).Count.ToString();                      
+                s = ((ConcurrentDictionary<int, string[,]>)application["g_dataf"]).Count.ToString();                      
             list.Add("Data fields= " + s);
-            if (HttpContext.Current.Application["g_zv"] == null)
+            if (application["g_zv"] == null)
                 s = "unknown";
             else
-                s = ((ConcurrentDictionary<int, string[,]>)HttpContext.Current.Application["g_zv"]).Count.ToString();
+                s = ((ConcurrentDictionary<int, string[,]>)application["g_zv"]).Count.ToString();
             list.Add("Answers= " + s);
             WriteLog(list);
         }

@@ -54,7 +54,7 @@ namespace NetTG
         /// </summary>     
         void Application_End(object sender, EventArgs e)
         {
-            Common.WriteEndLog();
+            Common.WriteEndLog(Application);
         }
 
         /// <summary>

@@ -71,13 +71,13 @@ namespace NetTG
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            // The timer must be recreated on every request, its ticks included, because view state
+            // is off and dynamically added controls do not survive between requests.
+            if (((string[])System.Web.HttpContext.Current.Application["g_options"])[1] == "1") SetTrigger();
+
             // Timer ticks arrive as async postbacks and are handled by Clock_Tick alone, so
             // session restore and answer parsing run only on full requests.
             if (IsPostBack && ScriptManager.GetCurrent(Page).IsInAsyncPostBack) return;
-
-            // The timer must be recreated on every full request because view state is off and
-            // dynamically added controls do not survive between requests.
-            if (((string[])System.Web.HttpContext.Current.Application["g_options"])[1] == "1") SetTrigger();
 
             RestoreSession();
         }

@@ -510,7 +510,7 @@ public class options : System.Web.UI.Page
             if (!String.IsNullOrWhiteSpace(combo1.SelectedValue)) ((string[])HttpContext.Current.Application["g_options"])[2] = combo1.SelectedValue;
             for (int i = 0; i != 2; i++)            // only use 0 & 1 in web index
             {
-                string id = "$cBoxList$cBoxList_" + i.ToString();
+                string id = "$cBoxList$" + i.ToString();
                 if (FindKey(id)) ((string[])HttpContext.Current.Application["g_options"])[i] = "1";
                 else ((string[])HttpContext.Current.Application["g_options"])[i] = "0";
             }

@@ -10,7 +10,7 @@ namespace NetTG
     public static class WinTG
     {
         /// <summary>
-        /// Clears all application state and reloads it from the given file. Returns false with
+        /// Clears the application state, all but the background worker, and reloads it from the given file. Returns false with
         /// error set on any failure. g_connected becomes true only at the very end, after every
         /// step has succeeded.
         /// </summary>
@@ -24,7 +24,9 @@ namespace NetTG
                 // The lock is taken before Clear, so no other request sees a half-emptied
                 // Application. Every return below still passes through finally, which releases it.
                 HttpContext.Current.Application.Lock();
+                object worker = HttpContext.Current.Application["worker"];
                 HttpContext.Current.Application.Clear();
+                HttpContext.Current.Application["worker"] = worker;
 
                 // inicializacija app podatkov
                 Global.g_connected = false;
@@ -654,7 +656,8 @@ namespace NetTG
         }
 
         /// <summary>
-        /// Resets the same globals that ConnectTest sets and empties Application under the lock.
+        /// Resets the same globals that ConnectTest sets and empties Application, all but the
+        /// background worker, under the lock.
         /// The lock is released even when this fails.
         /// </summary>
         public static bool DisconnectTest()
@@ -681,7 +684,9 @@ namespace NetTG
                 Global.g_err_mal = 0;
                 Global.g_err_default = 0;
 
+                object worker = HttpContext.Current.Application["worker"];
                 HttpContext.Current.Application.Clear();
+                HttpContext.Current.Application["worker"] = worker;
             }
             catch
             {

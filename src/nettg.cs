@@ -57,7 +57,7 @@ namespace NetTG
             // remove background file from file list
             for (int i = (images.Count - 1); i >= 0; i--)
             {
-                if (images[i].ToString().StartsWith("background")) images.RemoveAt(i);
+                if (((FileInfo)images[i]).Name.StartsWith("background")) images.RemoveAt(i);
             }
             // Store in cache all the image files in the Directory
             if (Directory.Exists(Server.MapPath(virtualPath)))

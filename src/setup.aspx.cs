@@ -148,6 +148,7 @@ namespace NetTG
                 lstatus.Text = "This wintg test is unlocked." + "<br>" +
                                "You can not use tests that are in the unlocked state." + "<br />" +
                                "To use this test you have to lock it using WinTG application.";
+                return;
             }
 
             Response.Redirect("~/login.aspx?id=setup.aspx&mdb=" + file, true);
