@@ -10,9 +10,9 @@ namespace NetTG
     public static class WinTG
     {
         /// <summary>
-        /// Clears the application state, all but the background worker, and reloads it from the given file. Returns false with
-        /// error set on any failure. g_connected becomes true only at the very end, after every
-        /// step has succeeded.
+        /// Clears the application state, all but the background worker, and reloads it from the
+        /// given file. Returns false with error set on any failure. g_connected becomes true only
+        /// at the very end, after every step has succeeded.
         /// </summary>
         public static bool ConnectTest(string dbname, out string error)
         {

@@ -37,8 +37,7 @@ namespace NetTG.Tests
         [Fact]
         public void DataFieldsCarryTheirValidatorsAndLeadToTheTest()
         {
-            Browser b = new Browser(Site).Get("instruction.aspx").Login("admin", "adminpass");
-            b.Post(new System.Collections.Generic.Dictionary<string, string> { { "btn1", "Continue" } }, "dataf.aspx");
+            Browser b = ToDataFields();
             Assert.Equal("/dataf.aspx", b.Path);
             Assert.Contains("id=\"val_summary\"", b.Html);
             Assert.Matches("field0[^>]*onfocus=\"setColor\\(this\\);\" onblur=\"resetColor\\(this\\);\"", b.Html);
@@ -52,9 +51,7 @@ namespace NetTG.Tests
 
             With(Site.Variant("nofields.mdb", "delete from userf; update testd set v='false' where id=-14"), () =>
             {
-                Browser none = new Browser(Site).Get("instruction.aspx");
-                none.Post(new System.Collections.Generic.Dictionary<string, string> { { "btn1", "Continue" } }, "dataf.aspx");
-                Assert.Equal("/test.aspx", none.Path);
+                Assert.Equal("/test.aspx", ToDataFields().Path);
             });
         }
 

@@ -44,12 +44,18 @@ namespace NetTG.Tests
             }
         }
 
-        /// <summary>A respondent logs in, reads the instruction and fills in the data fields; gives the first test page.</summary>
-        protected Browser StartTest(string name = "Ann", string age = "33", string height = "1.72", string ebooks = "on")
+        /// <summary>A respondent opens the instruction, logging in where the test asks it, and goes on.</summary>
+        protected Browser ToDataFields()
         {
             Browser b = new Browser(Site).Get("instruction.aspx");
             if (b.Path.StartsWith("/login.aspx")) b.Login("admin", "adminpass");
-            b.Post(new System.Collections.Generic.Dictionary<string, string> { { "btn1", "Continue" } }, "dataf.aspx");
+            return b.Post(new System.Collections.Generic.Dictionary<string, string> { { "btn1", "Continue" } }, "dataf.aspx");
+        }
+
+        /// <summary>A respondent reads the instruction and fills in the data fields; gives the first test page.</summary>
+        protected Browser StartTest(string name = "Ann", string age = "33", string height = "1.72", string ebooks = "on")
+        {
+            Browser b = ToDataFields();
             if (b.Path.StartsWith("/dataf.aspx"))
                 b.Post("btn1", "Start the test", "field0", name, "field1", age, "field2", height, "field3", ebooks);
             return b;
