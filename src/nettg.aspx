@@ -12,7 +12,7 @@
 </head>
 <body id="body" runat="server">
     <form id="form1" runat="server">
-    <div id="div1" runat="server" class="home">
+    <div id="div1" runat="server" class="main">
         <h1>NetTG</h1>
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:UpdatePanel ID="up1" runat="server" Visible="false">
