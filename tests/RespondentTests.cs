@@ -162,17 +162,5 @@ namespace NetTG.Tests
             Assert.Equal("O'Neil|27|1.65|0", Stored("wintg.mdb", "select data1, data2, data3, data4 from dataf where id=" + id));
             Assert.Equal("Rarely||Yes|science fiction", Stored("wintg.mdb", "select item1, ifnull(item2, ''), item3, item4 from datai1 where id=" + id));
         }
-
-        /// <summary>Waits for the background worker to write the row, then gives it.</summary>
-        private string Stored(string file, string sql)
-        {
-            string row = "";
-            for (int i = 0; i < 50 && row == ""; i++)
-            {
-                Thread.Sleep(100);
-                row = Site.Sql(file, sql);
-            }
-            return row;
-        }
     }
 }

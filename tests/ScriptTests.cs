@@ -105,10 +105,7 @@ namespace NetTG.Tests
             string url = WaitFor(() => chrome.Url.Contains("/receipt.aspx?id=") ? chrome.Url : null);
             string id = url.Substring(url.IndexOf("id=") + 3);
 
-            string row = "";
-            for (int i = 0; i < 50 && row == ""; i++, Thread.Sleep(100))
-                row = Site.Sql("wintg.mdb", "select go_back, correction_answers, blank_answers from datac where id=" + id);
-            Assert.Equal("1|1|1", row);
+            Assert.Equal("1|1|1", Stored("wintg.mdb", "select go_back, correction_answers, blank_answers from datac where id=" + id));
             Assert.Equal("Every week||Yes|drama", Site.Sql("wintg.mdb", "select item1, ifnull(item2, ''), item3, item4 from datai1 where id=" + id));
         }
 

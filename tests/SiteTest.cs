@@ -44,6 +44,18 @@ namespace NetTG.Tests
             }
         }
 
+        /// <summary>Waits for the background worker to write the row, then gives it.</summary>
+        protected string Stored(string file, string sql)
+        {
+            string row = "";
+            for (int i = 0; i < 50 && row == ""; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                row = Site.Sql(file, sql);
+            }
+            return row;
+        }
+
         /// <summary>A respondent opens the instruction, logging in where the test asks it, and goes on.</summary>
         protected Browser ToDataFields()
         {
