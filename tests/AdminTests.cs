@@ -89,13 +89,16 @@ namespace NetTG.Tests
             Site.Sql("wintg.mdb", "insert into datac (id, username) values (900, 'x'); insert into datai1 (id) values (900);");
             try
             {
+                // Earlier tests' answers may still wait in the queue: count once the worker has written them.
+                for (int i = 0; i < 50 && !Root("statistics.aspx").Text.Contains("Data in queue Count General/common test data 0 Data fields 0 Answers 0"); i++)
+                    System.Threading.Thread.Sleep(100);
                 string text = Root("statistics.aspx").Text;
                 Assert.Contains("Database name wintg.mdb Connection time", text);
                 Assert.Contains("Number of items in the test 4 Number of user-defined data fields 4", text);
                 string stored = Site.Sql("wintg.mdb", "select count(*) from datac");
                 Assert.Contains("Number of records (general/common test data ) " + stored, text);
                 Assert.Contains("Number of records (data fields) " + Site.Sql("wintg.mdb", "select count(*) from dataf"), text);
-                Assert.Contains("Number of records (answers) " + stored, text);
+                Assert.Contains("Number of records (answers) " + Site.Sql("wintg.mdb", "select count(*) from datai1"), text);
                 Assert.Contains("Data in queue Count General/common test data 0", text);
                 Assert.Contains("Number of generic Http errors", text);
             }

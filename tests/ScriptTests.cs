@@ -106,7 +106,7 @@ namespace NetTG.Tests
             string id = url.Substring(url.IndexOf("id=") + 3);
 
             Assert.Equal("1|1|1", Stored("wintg.mdb", "select go_back, correction_answers, blank_answers from datac where id=" + id));
-            Assert.Equal("Every week||Yes|drama", Site.Sql("wintg.mdb", "select item1, ifnull(item2, ''), item3, item4 from datai1 where id=" + id));
+            Assert.Equal("Every week||Yes|drama", Stored("wintg.mdb", "select item1, ifnull(item2, ''), item3, item4 from datai1 where id=" + id));
         }
 
         [Fact]
