@@ -6,7 +6,7 @@ namespace NetTG
     {
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            if (!IsPostBack && Global.g_connected)
+            if (Global.g_connected)
             {
                 if (!WinTG.IsAdmin())
                     Response.Redirect("~/login.aspx?id=about.aspx", true);

@@ -88,7 +88,7 @@ namespace NetTG
             }
             else if (unhandledException is HttpRequestValidationException)
             {
-                g_err_mal++;
+                Interlocked.Increment(ref g_err_mal);
                 return;
             }
         }

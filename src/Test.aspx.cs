@@ -148,7 +148,7 @@ namespace NetTG
                 else if (senderID == Back.ID)
                 {
                     // on back button click
-                    Session["item"] = (int)Session["item"] - 1;
+                    Session["item"] = Math.Max((int)Session["item"] - 1, 0);
                     // Each backward move is counted in the session alongside the index change.
                     Session["s_goBack"] = (int)Session["s_goBack"] + 1;
 

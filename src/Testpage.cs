@@ -61,7 +61,7 @@ public class fields : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack && Global.g_connected) // if first call page
+        if (Global.g_connected)
         {
             if (!WinTG.IsAdmin()) Response.Redirect(@"~/login.aspx?id=fields.aspx", true);
         }
@@ -176,7 +176,7 @@ public class keyboard : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack && Global.g_connected) // if first call page
+        if (Global.g_connected)
         {
             if (!WinTG.IsAdmin()) Response.Redirect(@"~/login.aspx?id=keyboard.aspx", true);
         }
@@ -225,7 +225,7 @@ public class language : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack && Global.g_connected) // if first call page
+        if (Global.g_connected)
         {
             if (!WinTG.IsAdmin()) Response.Redirect(@"~/login.aspx?id=language.aspx", true);
         }
@@ -322,7 +322,7 @@ public class login : System.Web.UI.Page
 
         if (result == 0) // Supervisor
         {
-            if (!String.IsNullOrWhiteSpace(id)) Response.Redirect(id, true); //Redirect caller page
+            if (!String.IsNullOrWhiteSpace(id) && System.Text.RegularExpressions.Regex.IsMatch(id, @"^\w+\.aspx$")) Response.Redirect(id, true); //Redirect caller page, a page of this site only
             else Response.Redirect("~/nettg.aspx", true);
         }
         else if (result == 1) // Admin
@@ -446,7 +446,7 @@ public class options : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         Page.ClientIDMode = ClientIDMode.Static;
-        if (!IsPostBack && Global.g_connected) // if first call page
+        if (Global.g_connected)
         {
             if (!WinTG.IsAdmin()) Response.Redirect(@"~/login.aspx?id=options.aspx", true);
         }
@@ -548,7 +548,7 @@ public class properties : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!IsPostBack && Global.g_connected) // if first call page
+        if (Global.g_connected)
         {
             if (!WinTG.IsAdmin()) Response.Redirect(@"~/login.aspx?id=properties.aspx", true);
         }
@@ -670,13 +670,13 @@ public class receipt : System.Web.UI.Page
         string feedback = ((string[])HttpContext.Current.Application["g_language"])[9].ToString();
         if (!String.IsNullOrWhiteSpace(feedback))
         {
-            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + Request.QueryString[0].ToString() + "<br />" + feedback;
+            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0].ToString()) + "<br />" + feedback;
             else label1.Text = feedback;
         }
         else
         {
             feedback = "Test has finished.<br />Thank you for participation in test!";
-            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + Request.QueryString[0].ToString() + "<br />" + feedback;
+            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0].ToString()) + "<br />" + feedback;
             else label1.Text = feedback;
         }
         bool isFile = true;

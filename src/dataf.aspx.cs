@@ -213,7 +213,7 @@ namespace NetTG
                                 break;
                             case "float":
                                 double float_val;
-                                if (!double.TryParse(val, out float_val)) val = "null";
+                                if (!double.TryParse(val, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float_val)) val = "null";
                                 break;
                         }
                     }

@@ -54,6 +54,7 @@ namespace NetTG
             // Get all image files in the directory folder
             string serverPath = Server.MapPath(virtualPath);
             images = GetImages(serverPath, "*.jpg|*.gif|*.png|*.bmp", SearchOption.TopDirectoryOnly);
+            if (images == null) return; // the folder could not be read: no slides, nothing cached
             // remove background file from file list
             for (int i = (images.Count - 1); i >= 0; i--)
             {

@@ -13,7 +13,7 @@ namespace NetTG
         /// </summary>
         protected void Page_Init(object sender, EventArgs e)
         {
-            if (!IsPostBack && Global.g_connected)
+            if (Global.g_connected)
             {
                 if (!WinTG.IsAdmin())
                     Response.Redirect("~/login.aspx?id=setup.aspx", true);

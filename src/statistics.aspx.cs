@@ -8,7 +8,7 @@ namespace NetTG
         protected void Page_Load(object sender, EventArgs e)
         {
             //Only administrators can visit this page (connect to db)
-            if (!IsPostBack && Global.g_connected)
+            if (Global.g_connected)
             {
                 if (!WinTG.IsAdmin())
                     Response.Redirect("~/login.aspx?id=statistics.aspx", true);

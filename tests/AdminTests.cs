@@ -67,6 +67,8 @@ namespace NetTG.Tests
             Assert.Contains("You do not have the required permission to access the page.", new Browser(Site).Get("statistics.aspx").Login("guest", "guestpass").Text);
             Assert.Contains("You do not have the required permission to access the page.", new Browser(Site).Get("statistics.aspx").Login("admin", "adminpass").Text);
             Assert.Contains("errormessage = \"Forbidden character \\' in Username.\"", new Browser(Site).Get("login.aspx?id=setup.aspx").Html);
+            // A link whose caller is no page of the site leads home after the login.
+            Assert.Equal("/nettg.aspx", new Browser(Site).Get("login.aspx?id=" + System.Uri.EscapeDataString(Site.Url + "about.aspx")).Login("root", "rootpass").Path);
 
             Browser b = new Browser(Site).Get("statistics.aspx");
             Assert.Equal("/login.aspx?id=statistics.aspx", b.Path);
@@ -81,6 +83,14 @@ namespace NetTG.Tests
         {
             foreach (string page in new[] { "setup.aspx", "statistics.aspx", "properties.aspx", "fields.aspx", "language.aspx", "keyboard.aspx", "options.aspx", "about.aspx" })
                 Assert.Equal("/login.aspx?id=" + page, new Browser(Site).Get(page).Path);
+
+            // Their postbacks too: the buttons of a root's page, posted by another, change nothing.
+            foreach (string[] button in new[] { new[] { "setup.aspx", "ctl00$MainContent$btnDisconnect" }, new[] { "options.aspx", "ctl00$MainContent$btnSave" } })
+            {
+                Browser other = new Browser(Site) { Html = Root(button[0]).Html };
+                Assert.Equal("/login.aspx?id=" + button[0], other.Post(new System.Collections.Generic.Dictionary<string, string> { { button[1], "x" } }, button[0]).Path);
+            }
+            Assert.Contains("Connected test file: wintg.mdb", Root("setup.aspx").Text);
         }
 
         [Fact]

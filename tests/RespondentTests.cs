@@ -49,6 +49,11 @@ namespace NetTG.Tests
             b.Post("btn1", "Start the test", "field0", "Bo", "field1", "41", "field2", "1.8");
             Assert.Equal("/test.aspx", b.Path);
 
+            // A height with a thousands separator is no decimal of the field: it is stored as null, the rest of the row kept.
+            b = StartTest("Cy", "50", "1,000.5");
+            foreach (int i in new[] { 0, 1, 2, 3 }) Answer(b, 0, "x");
+            Assert.Equal("Cy|50|-", Stored("wintg.mdb", "select data1, data2, ifnull(data3, '-') from dataf where id=" + b.Path.Substring(17)));
+
             With(Site.Variant("nofields.mdb", "delete from userf; update testd set v='false' where id=-14"), () =>
             {
                 Assert.Equal("/test.aspx", ToDataFields().Path);
@@ -129,6 +134,7 @@ namespace NetTG.Tests
             Assert.Matches("^/receipt\\.aspx\\?id=\\d+$", b.Path);
             Assert.Contains("NetTG. Record ID = " + b.Path.Substring(17) + " Thank you for taking part.", b.Text);
             Assert.DoesNotContain("Warning", b.Text);
+            Assert.Contains("Record ID = 1 &lt; 2", new Browser(Site).Get("receipt.aspx?id=" + System.Uri.EscapeDataString("1 < 2")).Html);
 
             With(Site.Variant("gone.mdb", null), () =>
             {
