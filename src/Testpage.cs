@@ -95,10 +95,7 @@ public class instruction : System.Web.UI.Page
     protected void Page_Init(object sender, EventArgs e)
     {
         if (!Global.g_connected) Response.Redirect(@"~/nocon.aspx", true);
-        if (!IsPostBack) // if first call page
-        {
-            if (!WinTG.CheckUser()) Response.Redirect(@"~/login.aspx?id=instruction.aspx", true);
-        }
+        if (!WinTG.CheckUser()) Response.Redirect(@"~/login.aspx?id=instruction.aspx", true);
         path = ((string[])HttpContext.Current.Application["g_properties"])[4].ToString();
         if (String.IsNullOrWhiteSpace(path)) Response.Redirect(@"~/dataf.aspx", true);
     }

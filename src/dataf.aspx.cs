@@ -20,11 +20,8 @@ namespace NetTG
             if (!Global.g_connected) Response.Redirect("~/nocon.aspx", true);
 
             //аутентификация пользователя
-            if (!IsPostBack)
-            {
-                if (!WinTG.CheckUser())
-                    Response.Redirect("~/login.aspx?id=dataf.aspx", true); //запись в запрашиваемый ресурс
-            }
+            if (!WinTG.CheckUser())
+                Response.Redirect("~/login.aspx?id=dataf.aspx", true); //запись в запрашиваемый ресурс
             if (HttpContext.Current.Application["g_fields"] == null) //нет информации о полях
             {
                 Session["s_allowed"] = 1;

@@ -45,6 +45,8 @@ namespace NetTG.Tests
             Assert.Contains("validator1.errormessage = \"Field Age must be integer\"", b.Html);
             Assert.Contains("validator2.errormessage = \"Field Height (m) must be real number (decimal)\"", b.Html);
             Assert.Contains("type=\"checkbox\"", Regex.Match(b.Html, "<input[^>]*id=\"field3\"[^>]*>").Value);
+            // Posted by a browser that has not logged in, the form sends it to log in.
+            Assert.Equal("/login.aspx?id=dataf.aspx", new Browser(Site) { Html = b.Html }.Post(new System.Collections.Generic.Dictionary<string, string> { { "btn1", "Start the test" }, { "field0", "Eve" } }, "dataf.aspx").Path);
 
             b.Post("btn1", "Start the test", "field0", "Bo", "field1", "41", "field2", "1.8");
             Assert.Equal("/test.aspx", b.Path);
