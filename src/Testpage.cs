@@ -262,8 +262,8 @@ public class login : System.Web.UI.Page
         if (!IsPostBack) ViewState["cnt"] = 0;
         username.Attributes.Add("onkeydown", "return (event.keyCode!=13);");
         username.Attributes.Add("onkeyup", "if (event.keyCode == 13) document.getElementById('password').focus();");
-        username.Attributes.Add("pattern", @"^[^']*$");                     // Forbidden charaсter '
-        password.Attributes.Add("pattern", @"^[^']*$");                     // Forbidden charaсter '
+        username.Attributes.Add("pattern", @"^[^']*$");                     // Forbidden character '
+        password.Attributes.Add("pattern", @"^[^']*$");                     // Forbidden character '
 
         RegularExpressionValidator rev1 = new RegularExpressionValidator();
         rev1.ID = "RegularExpressionValidator1";
