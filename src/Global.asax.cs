@@ -127,8 +127,8 @@ namespace NetTG
             {
                 Thread.Sleep(100);
 
-                string[] s;
-                string[,] sss;
+                string[] removed_common;
+                string[,] removed_rows;
 
                 if (Application["g_datac"] != null)
                 {
@@ -145,7 +145,7 @@ namespace NetTG
                         }
                         finally
                         {
-                            ((ConcurrentDictionary<int, string[]>)Application["g_datac"]).TryRemove(key, out s);
+                            ((ConcurrentDictionary<int, string[]>)Application["g_datac"]).TryRemove(key, out removed_common);
                         }
                     }
                 }
@@ -165,7 +165,7 @@ namespace NetTG
                         }
                         finally
                         {
-                            ((ConcurrentDictionary<int, string[,]>)Application["g_dataf"]).TryRemove(key, out sss);
+                            ((ConcurrentDictionary<int, string[,]>)Application["g_dataf"]).TryRemove(key, out removed_rows);
                         }
                     }
                 }
@@ -185,7 +185,7 @@ namespace NetTG
                         }
                         finally
                         {
-                            ((ConcurrentDictionary<int, string[,]>)Application["g_zv"]).TryRemove(key, out sss);
+                            ((ConcurrentDictionary<int, string[,]>)Application["g_zv"]).TryRemove(key, out removed_rows);
                         }
                     }
                 }
@@ -262,9 +262,9 @@ namespace NetTG
             Common.QuotedArray(ref values);
 
             //data stored in several tables
-            string comma = Environment.NewLine;
+            string separator = Environment.NewLine;
             string tblname, query, pvars, qvars;
-            int z = 0;
+            int failed = 0;
             int i = 0;
             string temp_tblname = string.Empty;
                        
@@ -278,22 +278,22 @@ namespace NetTG
                     do
                     {
                         pvars += "item" + ((DataTable)Application["g_items"]).Rows[i]["id"].ToString() + ", ";
-                        string b = "'";
+                        string literal = "'";
                         for (int k = values.GetLowerBound(1); k <= values.GetUpperBound(1); k++)
                         {
                             if (!string.IsNullOrWhiteSpace(values[i, k]))
                             {
-                                if (b == "'")
-                                    b += values[i, k];
+                                if (literal == "'")
+                                    literal += values[i, k];
                                 else
-                                    b += comma + values[i, k];
+                                    literal += separator + values[i, k];
                             }
                          }
-                        if (b == "'")
-                            b = "null, ";
+                        if (literal == "'")
+                            literal = "null, ";
                         else
-                            b += "', ";
-                        qvars += b;
+                            literal += "', ";
+                        qvars += literal;
                         i++;
                         if (i <= ((DataTable)Application["g_items"]).Rows.Count - 1)
                             temp_tblname = "datai" + WinTG.GetTableID((int)((DataTable)Application["g_items"]).Rows[i]["id"]).ToString();
@@ -303,10 +303,10 @@ namespace NetTG
                     qvars = qvars.Remove(qvars.Length - 2) + ")";
                     query = "insert into " + tblname + pvars + qvars + ";";
                     if (DbUtil.ExecuteNonQuery(query) != 1)
-                        z++;
+                        failed++;
               } while (i <= ((DataTable)Application["g_items"]).Rows.Count - 1);
 
-                if (z == 0)
+                if (failed == 0)
                     return true;
 
                 return false;

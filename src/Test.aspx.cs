@@ -228,7 +228,7 @@ namespace NetTG
 
         private void AddItem()
         {
-            DoSameJob();
+            PreparePage();
 
             // Question and answer ids in the tables are 1-based while item is 0-based, so item 0
             // selects id=1.
@@ -304,7 +304,7 @@ namespace NetTG
             if (((string[])Application["g_properties"])[10].ToLower() == "true") RefreshStatusBar();
         }
 
-        private void DoSameJob()
+        private void PreparePage()
         {
             body.Attributes["onload"] = "init();";
             Hsender.Value = "";

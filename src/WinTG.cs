@@ -611,10 +611,10 @@ namespace NetTG
         {
             // Rounds up with 254 fields per table: 254 gives 1, 255 gives 2, 508 gives 2, 0 gives
             // 0.
-            double moja = Math.Truncate((double)fieldID / 254);
+            double tableID = Math.Truncate((double)fieldID / 254);
             if (fieldID % 254 > 0)
-                moja++;
-            int tid = (int)moja;
+                tableID++;
+            int tid = (int)tableID;
             return tid;
         }
 

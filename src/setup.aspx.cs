@@ -125,8 +125,8 @@ namespace NetTG
                 return;
             }
 
-            bool editable = false;
-            double version = WinTG.GetVersion(file, ref editable);
+            bool is_locked = false;
+            double version = WinTG.GetVersion(file, ref is_locked);
             if (version < 2)
             {
                 lRequired.Visible = false;
@@ -142,7 +142,7 @@ namespace NetTG
                 return;
             }
 
-            if (!editable)
+            if (!is_locked)
             {
                 lstatus.ForeColor = Color.Red;
                 lstatus.Text = "This wintg test is unlocked." + "<br>" +
