@@ -28,8 +28,7 @@ namespace NetTG
         }
         public static string RemoveChar(string s, string rem)
         {
-            string temp = s.Replace(rem, "");
-            return temp;
+            return s.Replace(rem, "");
         }
         public static string[] GetFiles(string SourceFolder, string Filter, System.IO.SearchOption searchOption)
         {

@@ -188,8 +188,7 @@ namespace NetTG
             if (mytable == null || string.IsNullOrWhiteSpace(sql)) return false;
 
             mytable.CellPadding = 3;
-            List<List<string>> list = new List<List<string>>();
-            list = DbUtil.ExecuteReader(sql);
+            List<List<string>> list = DbUtil.ExecuteReader(sql);
             if (list == null) return false;
 
             if (my_header != null)

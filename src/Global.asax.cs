@@ -114,8 +114,7 @@ namespace NetTG
             worker.DoWork += new BackgroundWorker.DoWorkEventHandler(worker_DoWork);
             worker.RunWorker();          
             Application["worker"] = worker;
-            bool worker_flag = worker.IsRunning;
-            return worker_flag;
+            return worker.IsRunning;
         }
 
         /// <summary>
@@ -135,7 +134,7 @@ namespace NetTG
                     if (!((ConcurrentDictionary<int, string[]>)Application["g_datac"]).IsEmpty)
                     {
                         var data = ((ConcurrentDictionary<int, string[]>)Application["g_datac"]).ElementAt(0);
-                        string[] values = data.Value as string[];
+                        string[] values = data.Value;
                         int key = data.Key;
 
                         try
@@ -155,7 +154,7 @@ namespace NetTG
                     if (!((ConcurrentDictionary<int, string[,]>)Application["g_dataf"]).IsEmpty)
                     {
                         var data = ((ConcurrentDictionary<int, string[,]>)Application["g_dataf"]).ElementAt(0);
-                        string[,] values = data.Value as string[,];
+                        string[,] values = data.Value;
                         int key = data.Key;
 
                         try
@@ -175,7 +174,7 @@ namespace NetTG
                     if (!((ConcurrentDictionary<int, string[,]>)Application["g_zv"]).IsEmpty)
                     {
                         var data = ((ConcurrentDictionary<int, string[,]>)Application["g_zv"]).ElementAt(0);
-                        string[,] values = data.Value as string[,];
+                        string[,] values = data.Value;
                         int key = data.Key;
 
                         try

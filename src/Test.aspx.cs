@@ -170,7 +170,7 @@ namespace NetTG
 
             // With a time limit on, an expired test ends here, before the posted answers are read,
             // so answers sent after the limit are not saved.
-            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[13].ToString() == "true")
+            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[13] == "true")
             {
                 CheckTestTime(true, true);
             }
@@ -209,8 +209,7 @@ namespace NetTG
                     // Answer slots outside the second dimension of zv are ignored, so a forged
                     // Hanswer key cannot index past the array.
                     if (id_answer < zv.GetLowerBound(1) || id_answer > zv.GetUpperBound(1)) continue;
-                    string[] vValues = col.GetValues(key);
-                    string sValue = vValues[0];
+                    string sValue = col.GetValues(key)[0];
 
                     // Blank or whitespace-only values clear the stored answer to an empty string
                     // instead of keeping the spaces.
@@ -233,12 +232,9 @@ namespace NetTG
             // Question and answer ids in the tables are 1-based while item is 0-based, so item 0
             // selects id=1.
             DataRow[] row_item = ((DataTable)Application["g_items"]).Select("id=" + (item + 1).ToString());
-            string text_item = row_item[0]["caption"].ToString();
-            Question.Text = text_item.Replace(Environment.NewLine, "<br />");
+            Question.Text = row_item[0]["caption"].ToString().Replace(Environment.NewLine, "<br />");
 
-            DataRow[] row_answer;
-            string v = "itemid=" + (item + 1).ToString();
-            row_answer = ((DataTable)Application["g_answers"]).Select(v);
+            DataRow[] row_answer = ((DataTable)Application["g_answers"]).Select("itemid=" + (item + 1).ToString());
 
             // With editable answers on and editcap set, the last answer slot becomes a text box
             // instead of a choice.
@@ -255,7 +251,7 @@ namespace NetTG
                     // radio click handlers embed the caption inside a quoted script string.
                     if (text_answer.IndexOf("'") == -1 && text_answer.IndexOf("\"") == -1)
                     {
-                        switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[11].ToString()) // 0 - button, 1 - checkbox, 2 - radiobutton
+                        switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[11]) // 0 - button, 1 - checkbox, 2 - radiobutton
                         {
                             case "0":
                                 AddButton(i, text_answer);
@@ -290,12 +286,12 @@ namespace NetTG
                 h.Value = zv[item, i];
                 Form1.Controls.Add(h);
 
-                if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[19].ToString() == "true" && System.Web.HttpContext.Current.Application["g_keys"] != null)
+                if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[19] == "true" && System.Web.HttpContext.Current.Application["g_keys"] != null)
                 {
                     // Keys are looked up by answer position plus one and concatenated in answer
                     // order into a single string.
                     DataRow[] key = ((DataTable)Application["g_keys"]).Select("id=" + (i + 1).ToString());
-                    Hkeys.Value = Hkeys.Value.ToString() + key[0]["k"].ToString();
+                    Hkeys.Value = Hkeys.Value + key[0]["k"].ToString();
                 }
             }
 
@@ -309,21 +305,21 @@ namespace NetTG
             body.Attributes["onload"] = "init();";
             Hsender.Value = "";
             Hitem.Value = item.ToString();
-            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[2].ToString() == "true") Hmode.Value = "1"; else Hmode.Value = "0";
+            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[2] == "true") Hmode.Value = "1"; else Hmode.Value = "0";
             Hcorrection.Value = "0";
             Hkeys.Value = "";
             Heditable.Value = "";
-            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[3].ToString() == "true") Hskip.Value = "1"; else Hskip.Value = "0";
+            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[3] == "true") Hskip.Value = "1"; else Hskip.Value = "0";
             Hend.Value = "";
             // Hend gets the end text only on the last question and only if that text is not blank.
             if (item == zv.GetUpperBound(0))
             {
-                string last = ((string[])System.Web.HttpContext.Current.Application["g_language"])[8].ToString();
+                string last = ((string[])System.Web.HttpContext.Current.Application["g_language"])[8];
                 if (!string.IsNullOrWhiteSpace(last)) Hend.Value = last;
             }
-            title.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[2].ToString();
-            Back.Value = ((string[])System.Web.HttpContext.Current.Application["g_language"])[5].ToString();
-            Forw.Value = ((string[])System.Web.HttpContext.Current.Application["g_language"])[6].ToString();
+            title.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[2];
+            Back.Value = ((string[])System.Web.HttpContext.Current.Application["g_language"])[5];
+            Forw.Value = ((string[])System.Web.HttpContext.Current.Application["g_language"])[6];
 
             if (((string[])System.Web.HttpContext.Current.Application["g_options"])[0] == "0") styles_on = true; else styles_on = false;
 
@@ -334,7 +330,7 @@ namespace NetTG
 
                 body.Attributes["bgcolor"] = ((string[])System.Web.HttpContext.Current.Application["g_properties"])[8];
 
-                switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[27].ToString())
+                switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[27])
                 {
                     case "0":
                         div_item.Style.Add("text-align", "left");
@@ -358,7 +354,7 @@ namespace NetTG
                 Question.Font.Strikeout = itemsFont.Strikeout;
                 Question.ForeColor = ((Color[])System.Web.HttpContext.Current.Application["g_color"])[0];
 
-                switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[23].ToString())
+                switch (((string[])System.Web.HttpContext.Current.Application["g_properties"])[23])
                 {
                     case "0":
                         div_answers.Style.Add("text-align", "left");
@@ -400,9 +396,7 @@ namespace NetTG
             if (styles_on) btn.Attributes.Add("class", "answers");
             if (zv[item, id] == txt) btn.Style.Add("background-color", "#FFF8DC"); else btn.Style.Add("background-color", "#E0E0E0");
             div_answers.Controls.Add(btn);
-
-            HtmlGenericControl br = new HtmlGenericControl("br");
-            div_answers.Controls.Add(br);
+            div_answers.Controls.Add(new HtmlGenericControl("br"));
         }
 
         private void AddCheckBox(int id, string txt)
@@ -410,7 +404,7 @@ namespace NetTG
             HtmlInputCheckBox cb = new HtmlInputCheckBox();
             cb.ID = "Answer" + id.ToString();
             cb.Value = txt;
-            cb.Attributes.Add("onclick", "saveAnswer(this.id, '" + txt.ToString() + "')");
+            cb.Attributes.Add("onclick", "saveAnswer(this.id, '" + txt + "')");
             if (zv[item, id] == txt) cb.Checked = true; else cb.Checked = false;
 
             HtmlGenericControl l1 = new HtmlGenericControl("span");
@@ -428,7 +422,7 @@ namespace NetTG
             HtmlGenericControl l1 = new HtmlGenericControl("span");
             l1.InnerHtml = txt + "<br>";
             rb.Value = txt;
-            rb.Attributes.Add("onclick", "saveAnswer(this.id, '" + txt.ToString() + "')");
+            rb.Attributes.Add("onclick", "saveAnswer(this.id, '" + txt + "')");
             if (zv[item, id] == txt) rb.Checked = true; else rb.Checked = false;
             if (styles_on) l1.Attributes.Add("class", "answers");
             div_answers.Controls.Add(rb);
@@ -455,8 +449,8 @@ namespace NetTG
             tb.Attributes.Add("onkeydown", "return (event.keyCode!=13);");
             tb.Attributes.Add("onkeyup", "if (event.keyCode == 13) submitForm(this.id);");
             tb.Attributes.Add("maxlength", "255");
-            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[21].ToString() == "1" ||
-                ((string[])System.Web.HttpContext.Current.Application["g_properties"])[21].ToString() == "2") tb.Style.Add("text-transform", "lowercase");
+            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[21] == "1" ||
+                ((string[])System.Web.HttpContext.Current.Application["g_properties"])[21] == "2") tb.Style.Add("text-transform", "lowercase");
             if (styles_on) tb.Attributes.Add("class", "answers");
             
 
@@ -504,38 +498,38 @@ namespace NetTG
 
             CheckTestTime(false, false); // count time
 
-            string isTimeLimit = ((string[])System.Web.HttpContext.Current.Application["g_properties"])[13].ToString();
+            string isTimeLimit = ((string[])System.Web.HttpContext.Current.Application["g_properties"])[13];
 
             // char. visible
 
-            if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[10].ToString()))
+            if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[10]))
             {
                 div_bottom.Controls.Add(new HtmlGenericControl("br"));
-                b_label1.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[10].ToString() + " " + (iPosition + 1).ToString() + "/" + (iTotal + 1).ToString() + "<br>";
+                b_label1.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[10] + " " + (iPosition + 1).ToString() + "/" + (iTotal + 1).ToString() + "<br>";
                 b_label1.Visible = true;
             }
 
-            if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[11].ToString()))
+            if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[11]))
             {
                 div_bottom.Controls.Add(new HtmlGenericControl("br"));
-                b_label2.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[11].ToString() + " " + (iTotal - iPosition).ToString() + "<br>";
+                b_label2.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[11] + " " + (iTotal - iPosition).ToString() + "<br>";
                 b_label2.Visible = true;
             }
 
             if (isTimeLimit == "true")
             {
 
-                if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[12].ToString()))
+                if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[12]))
                 {
                     div_bottom.Controls.Add(new HtmlGenericControl("br"));
-                    b_label3.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[12].ToString() + " " + spend.ToString(@"hh\:mm\:ss") + "<br>";
+                    b_label3.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[12] + " " + spend.ToString(@"hh\:mm\:ss") + "<br>";
                     b_label3.Visible = true;
                 }
 
-                if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[13].ToString()))
+                if (!string.IsNullOrWhiteSpace(((string[])System.Web.HttpContext.Current.Application["g_language"])[13]))
                 {
                     div_bottom.Controls.Add(new HtmlGenericControl("br"));
-                    b_label4.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[13].ToString() + " " + remain.ToString(@"hh\:mm\:ss") + "<br>";
+                    b_label4.Text = ((string[])System.Web.HttpContext.Current.Application["g_language"])[13] + " " + remain.ToString(@"hh\:mm\:ss") + "<br>";
                     b_label4.Visible = true;
                 }
             }
@@ -572,7 +566,7 @@ namespace NetTG
 
         protected void Clock_Tick(object sender, EventArgs e)
         {
-            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[13].ToString().ToLower() == "true") CheckTestTime(true, true);
+            if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[13].ToLower() == "true") CheckTestTime(true, true);
             if (((string[])Application["g_properties"])[10].ToLower() == "true") RefreshStatusBar();
         }
 
@@ -583,7 +577,7 @@ namespace NetTG
 
             if (save_test)
             {
-                if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[20].ToString() == "true") TransformEditableAnswer();
+                if (((string[])System.Web.HttpContext.Current.Application["g_properties"])[20] == "true") TransformEditableAnswer();
                 if (!WinTG.TransmitSessionData()) Interlocked.Increment(ref Global.g_err_transmit);
             }
 

@@ -96,14 +96,14 @@ public class instruction : System.Web.UI.Page
     {
         if (!Global.g_connected) Response.Redirect(@"~/nocon.aspx", true);
         if (!WinTG.CheckUser()) Response.Redirect(@"~/login.aspx?id=instruction.aspx", true);
-        path = ((string[])HttpContext.Current.Application["g_properties"])[4].ToString();
+        path = ((string[])HttpContext.Current.Application["g_properties"])[4];
         if (String.IsNullOrWhiteSpace(path)) Response.Redirect(@"~/dataf.aspx", true);
     }
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        title.Text = ((string[])HttpContext.Current.Application["g_language"])[2].ToString();
-        btn1.Text = ((string[])HttpContext.Current.Application["g_language"])[4].ToString();
+        title.Text = ((string[])HttpContext.Current.Application["g_language"])[2];
+        btn1.Text = ((string[])HttpContext.Current.Application["g_language"])[4];
         if (Cache["instruction"] == null) Draw_Text();
         else
             Label1.Text = Cache["instruction"].ToString();
@@ -195,7 +195,7 @@ public class keyboard : System.Web.UI.Page
         string[] t = { "Answer number", "Keyboard key" };
         int maxcnt = (int)HttpContext.Current.Application["g_maxcnt"];
         string cellformat = null;
-        if (((string[])HttpContext.Current.Application["g_properties"])[19].ToString() == "true")
+        if (((string[])HttpContext.Current.Application["g_properties"])[19] == "true")
         {
             label1.Text = "Available Keyboard keys - Enabled";
             cellformat = "cell";
@@ -298,7 +298,7 @@ public class login : System.Web.UI.Page
 
         // Get caller page
         string id = String.Empty;
-        if (Request.QueryString.Count > 0) id = Request.QueryString[0].ToString();
+        if (Request.QueryString.Count > 0) id = Request.QueryString[0];
 
         int result;
         if (Request.QueryString["mdb"] == null)
@@ -362,7 +362,7 @@ public class login : System.Web.UI.Page
 
         if (ViewState["cnt"] != null)
         {
-            ViewState["cnt"] = (int)(ViewState["cnt"]) + 1;
+            ViewState["cnt"] = (int)ViewState["cnt"] + 1;
             if ((int)ViewState["cnt"] > 5) Response.Redirect("~/nettg.aspx", true);
         }
         password.Text = String.Empty;
@@ -479,10 +479,10 @@ public class options : System.Web.UI.Page
         cBoxList.Items[1].Enabled = false;
         combo1.Enabled = false;
         
-        bool check = !String.IsNullOrWhiteSpace(((string[])HttpContext.Current.Application["g_language"])[12].ToString()) ||
-                !String.IsNullOrWhiteSpace(((string[])HttpContext.Current.Application["g_language"])[13].ToString());
+        bool check = !String.IsNullOrWhiteSpace(((string[])HttpContext.Current.Application["g_language"])[12]) ||
+                !String.IsNullOrWhiteSpace(((string[])HttpContext.Current.Application["g_language"])[13]);
 
-        if (check && ((string[])HttpContext.Current.Application["g_properties"])[13].ToString() == "true" &&
+        if (check && ((string[])HttpContext.Current.Application["g_properties"])[13] == "true" &&
             ((string[])HttpContext.Current.Application["g_properties"])[10].ToLower() == "true" &&
             ((string[])HttpContext.Current.Application["g_properties"])[20] != "true")
         {
@@ -664,16 +664,16 @@ public class receipt : System.Web.UI.Page
         if (!Global.g_connected) Response.Redirect(@"~/nocon.aspx", true);
 
         // Display feed back text
-        string feedback = ((string[])HttpContext.Current.Application["g_language"])[9].ToString();
+        string feedback = ((string[])HttpContext.Current.Application["g_language"])[9];
         if (!String.IsNullOrWhiteSpace(feedback))
         {
-            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0].ToString()) + "<br />" + feedback;
+            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0]) + "<br />" + feedback;
             else label1.Text = feedback;
         }
         else
         {
             feedback = "Test has finished.<br />Thank you for participation in test!";
-            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0].ToString()) + "<br />" + feedback;
+            if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0]) + "<br />" + feedback;
             else label1.Text = feedback;
         }
         bool isFile = true;

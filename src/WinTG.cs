@@ -148,7 +148,7 @@ namespace NetTG
                     ((string[])HttpContext.Current.Application["g_properties"])[8] = "#FFFFFF";
 
                 // nastavi app array z navideznimi tipkami
-                if (((string[])HttpContext.Current.Application["g_properties"])[19].ToString() == "true")
+                if (((string[])HttpContext.Current.Application["g_properties"])[19] == "true")
                     HttpContext.Current.Application["g_keys"] = DbUtil.GetDataTable("select id, k from keyb order by id;");
                 else
                     HttpContext.Current.Application["g_keys"] = null;
@@ -255,7 +255,7 @@ namespace NetTG
                     // A value ConvertFromString rejects throws and so returns false. Hex forms
                     // such as "#FFFFFF" and known colour names are both accepted.
                     System.Drawing.ColorConverter converter = new System.Drawing.ColorConverter();
-                    System.Drawing.Color clr = (System.Drawing.Color)converter.ConvertFromString(arg);
+                    converter.ConvertFromString(arg);
                 }
             }
             catch
@@ -407,9 +407,8 @@ namespace NetTG
                 fs = fs | System.Drawing.FontStyle.Underline;
             if (strf[6] == "1")
                 fs = fs | System.Drawing.FontStyle.Strikeout;
-            System.Drawing.Font f = new System.Drawing.Font(
+            return new System.Drawing.Font(
                 System.Drawing.FontFamily.GenericSansSerif, size, fs);
-            return f;
         }
         /// <summary>
         /// Returns the colour of the first entry whose key equals id, or defColor when there is
@@ -428,8 +427,7 @@ namespace NetTG
                     col_ar = font_params.Split(new char[] { '=' });
                     if (col_ar[0] == id)
                     {
-                        System.Drawing.Color pc = (System.Drawing.Color)converter.ConvertFromString(col_ar[1]);
-                        return pc;
+                        return (System.Drawing.Color)converter.ConvertFromString(col_ar[1]);
                     }
                 }
             }
@@ -518,7 +516,7 @@ namespace NetTG
                 return false;
             }
 
-            if (b1 && b2 != false && b3 != false)
+            if (b1 && b2 && b3)
                 return true;
             else
                 return false;
@@ -614,8 +612,7 @@ namespace NetTG
             double tableID = Math.Truncate((double)fieldID / 254);
             if (fieldID % 254 > 0)
                 tableID++;
-            int tid = (int)tableID;
-            return tid;
+            return (int)tableID;
         }
 
         /// <summary>
@@ -628,7 +625,7 @@ namespace NetTG
             //1 - normal
             //2 - ban
 
-            if (((string[])HttpContext.Current.Application["g_properties"])[14].ToString() != "true")
+            if (((string[])HttpContext.Current.Application["g_properties"])[14] != "true")
                 return true;
             else if (HttpContext.Current.Session["permission"] == null)
                 return false;

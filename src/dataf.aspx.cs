@@ -35,8 +35,8 @@ namespace NetTG
             this.Page.Validate();
             if (!IsPostBack || !this.Page.IsValid)
             {
-                this.title.Text = (Application["g_language"] as string[])[2].ToString();
-                this.btn1.Text = (Application["g_language"] as string[])[3].ToString();
+                this.title.Text = (Application["g_language"] as string[])[2];
+                this.btn1.Text = (Application["g_language"] as string[])[3];
                 direction = (Application["g_properties"] as string[])[22];
                 if ((Application["g_options"] as string[])[0] == "0")
                     styles_on = true;
@@ -99,7 +99,7 @@ namespace NetTG
             box.Attributes.Add("maxlength", "255");
             box.Style.Add("background-color", "White");
 
-            switch ((HttpContext.Current.Application["g_properties"] as string[])[24].ToString())
+            switch ((HttpContext.Current.Application["g_properties"] as string[])[24])
             {
                 case "1": box.Style.Add("text-transform", "lowercase");
                           break;
@@ -180,7 +180,7 @@ namespace NetTG
                     if (list.Contains(id)) continue;
                     (Session["dataf"] as string[,])[j, 0] = "data" + id.ToString();
                     string val = nvc.GetValues(keys[i])[0];
-                    switch ((HttpContext.Current.Application["g_properties"] as string[])[24].ToString())
+                    switch ((HttpContext.Current.Application["g_properties"] as string[])[24])
                     {
                         case "1": val = nvc.GetValues(keys[i])[0].ToLower();
                                   break;
