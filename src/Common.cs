@@ -38,10 +38,6 @@ namespace NetTG
                 alFiles.AddRange(Directory.GetFiles(SourceFolder, FileFilter, searchOption));
             return (string[])alFiles.ToArray(typeof(string));
         }
-        public static string[] getFiles(string sourceFolder, string filters, System.IO.SearchOption searchOption)
-        {
-            return filters.Split('|').SelectMany(filter => System.IO.Directory.GetFiles(sourceFolder, filter, searchOption)).ToArray();
-        }
         public static void WriteLog(List<string> myList) //выводит строки во внешний файл лога
         {
             string path = "~/App_Data/App_Log.txt";

@@ -16,10 +16,7 @@ namespace NetTG
                                     "Provider=Microsoft.Jet.OLEDB.4.0;" +
                                     "Jet OLEDB:Engine Type=5;" +
                                     "Jet OLEDB:Database Password=DB_PASSWORD_PLACEHOLDER";
-        public static string conString = "Data Source=|DataDirectory|\\{wintg_name.mdb};" +
-                                  "Provider=Microsoft.Jet.OLEDB.4.0;" +
-                                  "Jet OLEDB:Engine Type=5;" +
-                                  "Jet OLEDB:Database Password=DB_PASSWORD_PLACEHOLDER";
+        public static string conString = default_conString;
         public static void SetConnectionString(string db_name)
         {//очевидно, этот метод может работать только с одной БД
             lock (conStringLock)

@@ -329,7 +329,7 @@ namespace NetTG
         {
             System.Drawing.Font[] fonts = new System.Drawing.Font[3];
             System.Drawing.Color[] colors = new System.Drawing.Color[3];
-            for (int f = 0; f != 3; f++) colors[f] = System.Drawing.Color.Black;
+            for (int f = 0; f != colors.Length; f++) colors[f] = System.Drawing.Color.Black;
 
             try
             {
