@@ -676,15 +676,15 @@ public class receipt : System.Web.UI.Page
             if (Request.QueryString.Count > 0) label1.Text = @"NetTG. Record ID = " + HttpUtility.HtmlEncode(Request.QueryString[0]) + "<br />" + feedback;
             else label1.Text = feedback;
         }
-        bool isFile = true;
+        bool isFileMissing = true;
         string filePath = Server.MapPath("~/App_Data/") + Global.g_mdb_name;
-        if (File.Exists(filePath)) isFile = false;
+        if (File.Exists(filePath)) isFileMissing = false;
 
-        bool isWorker = true;
-        if (Application["worker"] != null && ((BackgroundWorker)Application["worker"]).IsRunning) isWorker = false;
-        if (isFile || isWorker) div_warning.Visible = true; else div_warning.Visible = false;
-        if (isFile) warning_db.Visible = true; else warning_db.Visible = false;
-        if (isWorker) warning_bw.Visible = true; else warning_bw.Visible = false;
+        bool isWorkerStopped = true;
+        if (Application["worker"] != null && ((BackgroundWorker)Application["worker"]).IsRunning) isWorkerStopped = false;
+        if (isFileMissing || isWorkerStopped) div_warning.Visible = true; else div_warning.Visible = false;
+        if (isFileMissing) warning_db.Visible = true; else warning_db.Visible = false;
+        if (isWorkerStopped) warning_bw.Visible = true; else warning_bw.Visible = false;
 
     }
 }
